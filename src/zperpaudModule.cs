@@ -501,13 +501,13 @@ namespace pellavel.Module.pub {
                     sel = EnumJSPTCZ.导入WEBSERVICE服务器数据;
                 }
                 Sel_objectSpace = this.Application.CreateObjectSpace();
-                // The lookup key is the machine/user tag followed by the operation name. A new
-                // object, if created, gets only the tag as UserOid.
+                // The key is the machine/user tag followed by the operation name; a new object
+                // gets the same key, so the next run finds its settings.
                 crit = "UserOid=?";
                 ZPPUB_JSPTJH_Sel zpPUB_JSPTJH_Sel = Sel_objectSpace.FindObject<ZPPUB_JSPTJH_Sel>(CriteriaOperator.Parse(crit, GVar.SVar.UserMACBS + sel.ToString()));
                 if (zpPUB_JSPTJH_Sel == null) {
                     zpPUB_JSPTJH_Sel = Sel_objectSpace.CreateObject<ZPPUB_JSPTJH_Sel>();
-                    zpPUB_JSPTJH_Sel.UserOid = GVar.SVar.UserMACBS;
+                    zpPUB_JSPTJH_Sel.UserOid = GVar.SVar.UserMACBS + sel.ToString();
                 }
                 if (sel == EnumJSPTCZ.导入WEBSERVICE服务器数据) {
                     // Import needs a current account book. Export does not check for one here.
