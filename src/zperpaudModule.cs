@@ -488,10 +488,8 @@ namespace pellavel.Module.pub {
             string crit;
             AppEnumViewSSMK appEnumViewSSMK = (AppEnumViewSSMK)para1;
             if (funID.StartsWith(ZPUtilsEnum.ZPGetZPPUBFunAllSelFun(EnumXAFViewSelFun.DG_To_CW_MB) + "_")) {
-                // The prefix from ZPGetZPPUBFunAllSelFun plus "_" is taken to be exactly 13
-                // characters. If the prefix length changes, selStr will include or lose
-                // characters.
-                string selStr = funID.Substring(13);
+                // What follows the prefix from ZPGetZPPUBFunAllSelFun and "_" is the template code.
+                string selStr = funID.Substring((ZPUtilsEnum.ZPGetZPPUBFunAllSelFun(EnumXAFViewSelFun.DG_To_CW_MB) + "_").Length);
                 ZPUtilsFun.ZP_GetObjectM(EnumDll.PUB, "MakeGZDGCode", selStr, EnumAudDGJZRQ.不操作, GVar.SVar.ZPAUDAccountEndYear, GVar.SVar.ZPAUDAccountEndMonth, EnumXAFWin.NAV, true, false, false);
                 return true;
             }
