@@ -13,11 +13,11 @@ namespace pellavel.Module.Example
     /// book, review the workpaper list, then export the workpapers through the navigation dialog.
     /// Usage: example.exe BACKUP_FOLDER
     /// </summary>
-    static class Program
+    public static class Program
     {
-        static void Main(string[] args)
+        /// <summary>Loads zperpaudModule and the modules of the application's other parts.</summary>
+        public static XafApplication LoadModules()
         {
-            ZpmainRemoteClient.BakeUpPath = args[0];
             XafApplication app = new XafApplication();
             app.Modules.Add(new zperpaudModule());
             app.Modules.Add(new PUBModule());
@@ -26,6 +26,13 @@ namespace pellavel.Module.Example
             app.Modules.Add(new AUDZTModule());
             app.Modules.Add(new DBModule());
             app.Setup();
+            return app;
+        }
+
+        static void Main(string[] args)
+        {
+            ZpmainRemoteClient.BakeUpPath = args[0];
+            XafApplication app = LoadModules();
             IObjectSpace os = app.CreateObjectSpace();
 
             ZPPUBMyUser user = os.CreateObject<ZPPUBMyUser>();

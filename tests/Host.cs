@@ -25,15 +25,7 @@ namespace pellavel.Module.Tests
             XtraMessageBox.Shown.Clear();
             ZPStandInLog.Calls.Clear();
             ZPUtilsCore.RefreshTables.Clear();
-            XafApplication app = new XafApplication();
-            app.Modules.Add(new zperpaudModule());
-            app.Modules.Add(new PUBModule());
-            app.Modules.Add(new AUDModule());
-            app.Modules.Add(new AudHYBBModule());
-            app.Modules.Add(new AUDZTModule());
-            app.Modules.Add(new DBModule());
-            app.Setup();
-            return app;
+            return pellavel.Module.Example.Program.LoadModules();
         }
 
         public static T Create<T>(IObjectSpace os = null)

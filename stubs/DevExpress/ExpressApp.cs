@@ -157,13 +157,7 @@ namespace DevExpress.ExpressApp
 
     public class ShowViewSource
     {
-        public ShowViewSource(Frame sourceFrame, ActionBase sourceAction)
-        {
-            SourceFrame = sourceFrame;
-            SourceAction = sourceAction;
-        }
-        public Frame SourceFrame { get; }
-        public ActionBase SourceAction { get; }
+        public ShowViewSource(Frame sourceFrame, ActionBase sourceAction) { }
     }
 
     public abstract class View
@@ -321,13 +315,11 @@ namespace DevExpress.ExpressApp.Actions
 
     public class SimpleActionExecuteEventArgs : EventArgs
     {
-        public SimpleActionExecuteEventArgs(ActionBase action, object currentObject, IList selectedObjects)
+        public SimpleActionExecuteEventArgs(object currentObject, IList selectedObjects)
         {
-            Action = action;
             CurrentObject = currentObject;
             SelectedObjects = selectedObjects;
         }
-        public ActionBase Action { get; }
         public object CurrentObject { get; }
         public IList SelectedObjects { get; }
         public ShowViewParameters ShowViewParameters { get; } = new ShowViewParameters();
@@ -349,7 +341,7 @@ namespace DevExpress.ExpressApp.Actions
         public void DoExecute()
         {
             View view = Controller.Frame.View;
-            SimpleActionExecuteEventArgs args = new SimpleActionExecuteEventArgs(this, view.CurrentObject, view.SelectedObjects);
+            SimpleActionExecuteEventArgs args = new SimpleActionExecuteEventArgs(view.CurrentObject, view.SelectedObjects);
             Execute?.Invoke(this, args);
             Executed?.Invoke(this, args);
             if (args.ShowViewParameters.CreatedView != null)

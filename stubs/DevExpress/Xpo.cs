@@ -21,7 +21,6 @@ namespace DevExpress.Xpo
     {
         readonly List<object> store;
 
-        public Session() : this(new List<object>()) { }
         public Session(List<object> store) { this.store = store; }
 
         internal void Add(object obj) { store.Add(obj); }
