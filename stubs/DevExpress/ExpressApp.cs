@@ -45,7 +45,7 @@ namespace DevExpress.ExpressApp
     public class XafTypesInfo
     {
         public static readonly XafTypesInfo Instance = new XafTypesInfo();
-        public ITypeInfo FindTypeInfo(Type type) { return type == null ? null : new TypeInfo(type); }
+        public ITypeInfo FindTypeInfo(Type type) { return new TypeInfo(type); }
     }
 
     public class ModuleBase : Component
@@ -120,7 +120,7 @@ namespace DevExpress.ExpressApp
 
         public void ShowView(ShowViewParameters parameters, ShowViewSource showViewSource)
         {
-            Frame frame = new Frame(application, parameters.CreatedView, parameters.Context);
+            Frame frame = new Frame(parameters.CreatedView, parameters.Context);
             frame.Controllers.AddRange(application.CreateControllers(parameters.CreatedView).Concat(parameters.Controllers));
             Frames.Add(frame);
             foreach (Controller controller in frame.Controllers)
@@ -134,13 +134,11 @@ namespace DevExpress.ExpressApp
 
     public class Frame
     {
-        public Frame(XafApplication application, View view, TemplateContext context)
+        public Frame(View view, TemplateContext context)
         {
-            Application = application;
             View = view;
             Context = context;
         }
-        public XafApplication Application { get; }
         public View View { get; }
         public TemplateContext Context { get; }
         public List<Controller> Controllers { get; } = new List<Controller>();

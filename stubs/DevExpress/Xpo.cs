@@ -168,7 +168,7 @@ namespace DevExpress.Data.Filtering
 
         static object Normalize(object value)
         {
-            object key = value is string ? null : DevExpress.Xpo.Session.KeyOf(value);
+            object key = DevExpress.Xpo.Session.KeyOf(value);
             if (key != null) { return key; }
             if (value is Enum) { return Convert.ToDecimal(Convert.ChangeType(value, Enum.GetUnderlyingType(value.GetType()))); }
             if (value is bool || value is char || !(value is IConvertible) || value is string || value is DateTime) { return value; }
