@@ -45,6 +45,7 @@ namespace pellavel.Module.pub
             ZPPUBAUDGZDG _CurrentObject = (ZPPUBAUDGZDG)ZPUtilsCore.CurrentObj(View);
             if(ZPUtilsCore.ZPTestObjNull(_CurrentObject))
             {
+                msos.Dispose();
                 return;
             }
             // Re-fetch the object by Oid, because an object from another object space cannot be

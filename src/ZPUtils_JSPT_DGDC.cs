@@ -72,6 +72,7 @@ namespace pellavel.Module.pub
             if (String.IsNullOrEmpty(curPortPrjID))
             {
                 ZPUtilsCore.ZPShowErrMessage("请先设置项目：" + "对应门户项目ID");
+                curOS.Dispose();
                 return;
             }
             // The folder name is stamped to the minute, so two exports of the same project in the
@@ -80,7 +81,9 @@ namespace pellavel.Module.pub
                 + curDBDefine.Name + "\\"
                 + System.DateTime.Now.ToString("yyyyMMdd_HHmm") + "\\";
             // The project name may contain characters that are not allowed in a path, so a failed
-            // create is ignored here. The existence check below handles that case.
+            // create is ignored here. The existence check below handles that case. The manifest and
+            // the zip are named after the project too, unless the folder falls back.
+            String exportName = curDBDefine.Name + "_项目底稿导出";
             try
             {
                 Directory.CreateDirectory(filePath);
@@ -89,13 +92,14 @@ namespace pellavel.Module.pub
             {
 
             }
-            // Falls back to a folder without the project name. If this create also fails, the
-            // exception is not caught and the export stops.
+            // Falls back to a folder, manifest and zip without the project name. If this create
+            // also fails, the exception is not caught and the export stops.
             if (!Directory.Exists(filePath))
             {
                 filePath = ZpmainRemoteClient.BakeUpPath + "\\项目底稿导出到平台\\"
                 + System.DateTime.Now.ToString("yyyyMMdd_HHmm") + "\\";
                 Directory.CreateDirectory(filePath);
+                exportName = "项目底稿导出";
             }
             List<String> zpFiles = new List<String>();
             String xmlPath;
@@ -304,11 +308,13 @@ namespace pellavel.Module.pub
                 // entries. A partly written file may remain in the folder, but it is not zipped.
                 try
                 {
-                    FileStream fs = new FileStream(FilePathName, System.IO.FileMode.Create);
-                    BinaryWriter w = new System.IO.BinaryWriter(fs);
-                    w.Write(cureeeidence.File.Content);
-                    w.Close(); //关闭文件
-                    fs.Close();
+                    using (FileStream fs = new FileStream(FilePathName, System.IO.FileMode.Create))
+                    {
+                        BinaryWriter w = new System.IO.BinaryWriter(fs);
+                        w.Write(cureeeidence.File.Content);
+                        w.Close(); //关闭文件
+                        fs.Close();
+                    }
                     zpFiles.Add(FilePathName);
                 }
                 catch
@@ -395,11 +401,13 @@ namespace pellavel.Module.pub
 
                 try
                 {
-                    FileStream fs = new FileStream(FilePathName, System.IO.FileMode.Create);
-                    BinaryWriter w = new System.IO.BinaryWriter(fs);
-                    w.Write(curPUBGZDG_GZJL.File.Content);
-                    w.Close(); //关闭文件
-                    fs.Close();
+                    using (FileStream fs = new FileStream(FilePathName, System.IO.FileMode.Create))
+                    {
+                        BinaryWriter w = new System.IO.BinaryWriter(fs);
+                        w.Write(curPUBGZDG_GZJL.File.Content);
+                        w.Close(); //关闭文件
+                        fs.Close();
+                    }
                     zpFiles.Add(FilePathName);
                 }
                 catch
@@ -465,15 +473,18 @@ namespace pellavel.Module.pub
                 oexcelitem.AppendChild(xmlitem);
             }
 
+            // Every workpaper and attachment has been read, so the object space is released.
+            curOS.Dispose();
+
             // filePath already ends in a separator, so this path contains a doubled separator.
             // Windows path handling accepts that.
-            xmlPath = filePath + "\\" + curDBDefine.Name + "_项目底稿导出.xml";
+            xmlPath = filePath + "\\" + exportName + ".xml";
             doc.Save(xmlPath);
             // The manifest is added last, after all the attachment files that were actually
             // written.
             zpFiles.Add(xmlPath);
 
-            zipPath = filePath + "\\" + curDBDefine.Name + "_项目底稿导出.zip";
+            zipPath = filePath + "\\" + exportName + ".zip";
             // ZipFile.Create starts a new archive at this path. Entries are stored flat under
             // their bare file names.
             using (ZipFile z = ZipFile.Create(zipPath))
@@ -517,9 +528,14 @@ namespace pellavel.Module.pub
                     {
                         StreamReader sr = new StreamReader(stream.GetResponseStream());
                         // The response must be the text "true" or "false", otherwise Boolean.Parse
-                        // throws and the catch shows the connection error. The parsed value is not
-                        // checked, so "false" still leads to the success message.
+                        // throws and the catch shows the connection error. "false" means the
+                        // platform refused the submission.
                         bool zpb = Boolean.Parse(sr.ReadToEnd());
+                        if (!zpb)
+                        {
+                            ZPUtilsCore.ZPShowErrMessage("上报到审计作业平台失败:" + curDBDefine.Name);
+                            return;
+                        }
 
 
                     } 

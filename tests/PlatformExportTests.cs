@@ -113,6 +113,18 @@ namespace pellavel.Module.Tests
         }
 
         [Fact]
+        public void HttpModeShowsTheFailureWhenThePlatformRefuses()
+        {
+            StartWithWorkpapers();
+            string url = "http://127.0.0.1:" + FreePort() + "/";
+            using (Platform.PlatformServer platform = new Platform.PlatformServer(url, Path.Combine(ZpmainRemoteClient.BakeUpPath, "platform")) { Refuse = true })
+            {
+                Export(EnumJSPTLJLX.HTTP, url);
+            }
+            Assert.Equal("上报到审计作业平台失败:项目甲", Host.LastMessage);
+        }
+
+        [Fact]
         public void HttpModeWithNothingListeningShowsTheConnectionError()
         {
             StartWithWorkpapers();
@@ -128,6 +140,16 @@ namespace pellavel.Module.Tests
             Export(EnumJSPTLJLX.本地文件);
             Assert.Equal("请先设置项目：对应门户项目ID", Host.LastMessage);
             Assert.False(Directory.Exists(ZpmainRemoteClient.BakeUpPath));
+        }
+
+        [Fact]
+        public void ProjectNameThatCannotNameAFolderExportsUnderTheDateFolder()
+        {
+            StartWithWorkpapers();
+            Host.Project.Name = new string('甲', 100);
+            Export(EnumJSPTLJLX.本地文件);
+            string dir = Directory.GetDirectories(Path.Combine(ZpmainRemoteClient.BakeUpPath, "项目底稿导出到平台")).Single();
+            Assert.True(File.Exists(Path.Combine(dir, "项目底稿导出.zip")));
         }
 
         [Fact]

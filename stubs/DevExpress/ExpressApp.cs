@@ -26,7 +26,7 @@ namespace DevExpress.ExpressApp
         public bool ResultValue { get { return items.Values.All(v => v); } }
     }
 
-    public interface IObjectSpace
+    public interface IObjectSpace : IDisposable
     {
         T CreateObject<T>();
         object CreateObject(Type type);
@@ -418,6 +418,8 @@ namespace DevExpress.ExpressApp.Xpo
         /// <summary>Objects live in the shared store from their creation, so there is nothing to write.</summary>
         public void CommitChanges() { }
         public void Refresh() { }
+        /// <summary>The store belongs to the application, so there is nothing to release.</summary>
+        public void Dispose() { }
     }
 }
 

@@ -1,6 +1,7 @@
 // Stand-in for the audit platform's workpaper upload service: a small HTTP server on this machine.
 // It accepts the POST to .../JunShen/MessageService/SubmitDG, keeps the received zip in a folder,
-// and answers "true" when the body is a zip it can open, else "false".
+// and answers "true" when the body is a zip it can open, else "false"; with Refuse set (a test's own
+// call sets it) it answers "false" to every upload, as a platform that turns the submission down.
 // By hand: mono Platform.exe http://127.0.0.1:PORT/ FOLDER
 using System;
 using System.Collections.Generic;
@@ -19,6 +20,7 @@ namespace Platform
 
         /// <summary>The paths of the zips received, oldest first.</summary>
         public readonly List<string> Received = new List<string>();
+        public bool Refuse;
 
         public PlatformServer(string prefix, string folder)
         {
@@ -50,7 +52,7 @@ namespace Platform
                     string path = Path.Combine(folder, "SubmitDG_" + DateTime.Now.ToString("yyyyMMdd_HHmmss_fff") + ".zip");
                     File.WriteAllBytes(path, body.ToArray());
                     lock (Received) { Received.Add(path); }
-                    answer = CanOpen(body) ? "true" : "false";
+                    answer = !Refuse && CanOpen(body) ? "true" : "false";
                     Console.WriteLine("received " + path + ": " + answer);
                 }
                 context.Response.StatusCode = answer == null ? 404 : 200;
