@@ -54,14 +54,14 @@ namespace pellavel.Module.pub
             XPCollection<ZPPUBAUDGZDG> curCOL = new XPCollection<ZPPUBAUDGZDG>(((XPObjectSpace)curOS).Session, CriteriaOperator.Parse("ZPPUBDBCWCX=?", curDBDefine.Oid), null);
 
             XmlDocument doc = new XmlDocument();
-            XmlDeclaration delc = doc.CreateXmlDeclaration("1.0", "UTF-8", null);
-            doc.AppendChild(delc);
+            XmlDeclaration decl = doc.CreateXmlDeclaration("1.0", "UTF-8", null);
+            doc.AppendChild(decl);
 
-            string testRoot = "底稿接口";
+            string rootName = "底稿接口";
             //创建节点
-            System.Xml.XmlElement declare = doc.CreateElement(testRoot);
-            doc.AppendChild(declare);
-            declare.SetAttribute("xmlns:xsi", "http://www.w3.org/2001/XMLSchema-instance");
+            XmlElement root = doc.CreateElement(rootName);
+            doc.AppendChild(root);
+            root.SetAttribute("xmlns:xsi", "http://www.w3.org/2001/XMLSchema-instance");
             List<ZPPUBGZDG_SJZJ> zpPUBGZDG_SJZJList = new List<ZPPUBGZDG_SJZJ>();
             List<ZPPUBGZDG_GZJL> zpPUBGZDG_GZJLList = new List<ZPPUBGZDG_GZJL>();
             XmlElement xmlitem;
@@ -109,7 +109,7 @@ namespace pellavel.Module.pub
             {
                 //创建项目节点
                 XmlElement oItemElement = doc.CreateElement("审计底稿");
-                declare.AppendChild(oItemElement);
+                root.AppendChild(oItemElement);
 
                 XmlElement oprj = doc.CreateElement("底稿ID");
                 oprj.InnerText = curSheet.Oid.ToString();
@@ -217,41 +217,41 @@ namespace pellavel.Module.pub
 
                 if (curSheet.ZPPUBAUDGZDG_SJCGs.Count > 0)
                 {
-                    foreach (ZPPUBAUDGZDG_SJCG curzpAudzds in curSheet.ZPPUBAUDGZDG_SJCGs)
+                    foreach (ZPPUBAUDGZDG_SJCG curZPPUBAUDGZDG_SJCG in curSheet.ZPPUBAUDGZDG_SJCGs)
                     {
                         XmlElement oms = doc.CreateElement("审计成果");
                         oItemElement.AppendChild(oms);
 
                         xmlitem = doc.CreateElement("ID");
-                        xmlitem.InnerText = curzpAudzds.Oid.ToString();
+                        xmlitem.InnerText = curZPPUBAUDGZDG_SJCG.Oid.ToString();
                         oms.AppendChild(xmlitem);
 
                         xmlitem = doc.CreateElement("序号");
-                        xmlitem.InnerText = curzpAudzds.SeqId.ToString();
+                        xmlitem.InnerText = curZPPUBAUDGZDG_SJCG.SeqId.ToString();
                         oms.AppendChild(xmlitem);
 
                         xmlitem = doc.CreateElement("指标代码");
                         // If no indicator is linked, the element is still written, but with no
                         // text.
-                        if (curzpAudzds.ZPPUBSJCGZBMB != null)
+                        if (curZPPUBAUDGZDG_SJCG.ZPPUBSJCGZBMB != null)
                         {
-                            xmlitem.InnerText = curzpAudzds.ZPPUBSJCGZBMB.DYPortOid;
+                            xmlitem.InnerText = curZPPUBAUDGZDG_SJCG.ZPPUBSJCGZBMB.DYPortOid;
                         }
                         oms.AppendChild(xmlitem);
 
                         xmlitem = doc.CreateElement("分项指标代码");
-                        if (curzpAudzds.ZPPUBSJCGZBMBItem != null)
+                        if (curZPPUBAUDGZDG_SJCG.ZPPUBSJCGZBMBItem != null)
                         {
-                            xmlitem.InnerText = curzpAudzds.ZPPUBSJCGZBMBItem.DYPortOid.ToString();
+                            xmlitem.InnerText = curZPPUBAUDGZDG_SJCG.ZPPUBSJCGZBMBItem.DYPortOid.ToString();
                         }
                         oms.AppendChild(xmlitem);
 
                         xmlitem = doc.CreateElement("数值");
-                        xmlitem.InnerText = curzpAudzds.ZBSJ.ToString();
+                        xmlitem.InnerText = curZPPUBAUDGZDG_SJCG.ZBSJ.ToString();
                         oms.AppendChild(xmlitem);
 
                         xmlitem = doc.CreateElement("备注");
-                        xmlitem.InnerText = ZPStr_Pro(curzpAudzds.ReMark);
+                        xmlitem.InnerText = ZPStr_Pro(curZPPUBAUDGZDG_SJCG.ReMark);
                         oms.AppendChild(xmlitem);
 
                     }
@@ -259,18 +259,18 @@ namespace pellavel.Module.pub
 
                 if (curSheet.ZPPUBGZDG_SJZJs.Count > 0)
                 {
-                    foreach (ZPPUBGZDG_SJZJ curZPSIMPLEEVIDENCE in curSheet.ZPPUBGZDG_SJZJs)
+                    foreach (ZPPUBGZDG_SJZJ curZPPUBGZDG_SJZJ in curSheet.ZPPUBGZDG_SJZJs)
                     {
                         // Collected here so the attachments can be written after all workpapers.
                         // That keeps the top-level evidence entries after every workpaper element
                         // in the manifest.
-                        zpPUBGZDG_SJZJList.Add(curZPSIMPLEEVIDENCE);
+                        zpPUBGZDG_SJZJList.Add(curZPPUBGZDG_SJZJ);
 
                         XmlElement oms = doc.CreateElement("审计证据");
                         oItemElement.AppendChild(oms);
 
                         xmlitem = doc.CreateElement("ID");
-                        xmlitem.InnerText = curZPSIMPLEEVIDENCE.Oid.ToString();
+                        xmlitem.InnerText = curZPPUBGZDG_SJZJ.Oid.ToString();
                         oms.AppendChild(xmlitem);
                     }
                 }
@@ -292,17 +292,17 @@ namespace pellavel.Module.pub
             }
 
             //逐一插入底稿附件
-            foreach (ZPPUBGZDG_SJZJ cureeeidence in zpPUBGZDG_SJZJList)
+            foreach (ZPPUBGZDG_SJZJ curPUBGZDG_SJZJ in zpPUBGZDG_SJZJList)
             {
                 // Evidence without a file gets no top-level entry. It is still listed by ID inside
                 // its workpaper.
-                if (cureeeidence.File == null)
+                if (curPUBGZDG_SJZJ.File == null)
                 {
                     continue;
                 }
 
                 //生成文件流
-                String FilePathName = filePath + cureeeidence.Oid.ToString();
+                String FilePathName = filePath + curPUBGZDG_SJZJ.Oid.ToString();
 
                 // If the write fails, the record is left out of both the zip and the top-level
                 // entries. A partly written file may remain in the folder, but it is not zipped.
@@ -311,7 +311,7 @@ namespace pellavel.Module.pub
                     using (FileStream fs = new FileStream(FilePathName, System.IO.FileMode.Create))
                     {
                         BinaryWriter w = new System.IO.BinaryWriter(fs);
-                        w.Write(cureeeidence.File.Content);
+                        w.Write(curPUBGZDG_SJZJ.File.Content);
                         w.Close(); //关闭文件
                         fs.Close();
                     }
@@ -324,10 +324,10 @@ namespace pellavel.Module.pub
 
 
                 XmlElement oms = doc.CreateElement("审计证据");
-                declare.AppendChild(oms);
+                root.AppendChild(oms);
 
                 xmlitem = doc.CreateElement("证据ID");
-                xmlitem.InnerText = cureeeidence.Oid.ToString();
+                xmlitem.InnerText = curPUBGZDG_SJZJ.Oid.ToString();
                 oms.AppendChild(xmlitem);
 
                 xmlitem = doc.CreateElement("项目ID");
@@ -335,23 +335,23 @@ namespace pellavel.Module.pub
                 oms.AppendChild(xmlitem);
 
                 xmlitem = doc.CreateElement("证据名称");
-                xmlitem.InnerText = cureeeidence.Name;
+                xmlitem.InnerText = curPUBGZDG_SJZJ.Name;
                 oms.AppendChild(xmlitem);
 
                 xmlitem = doc.CreateElement("证据类型");
                 strValue = " ";
-                if (cureeeidence.ZJLX != null)
+                if (curPUBGZDG_SJZJ.ZJLX != null)
                 {
-                    strValue = cureeeidence.ZJLX.ToString();
+                    strValue = curPUBGZDG_SJZJ.ZJLX.ToString();
                 }
                 xmlitem.InnerText = strValue;
                 oms.AppendChild(xmlitem);
 
                 xmlitem = doc.CreateElement("取证人");
                 strValue = " ";
-                if (cureeeidence.QZUser != null)
+                if (curPUBGZDG_SJZJ.QZUser != null)
                 {
-                    strValue = cureeeidence.QZUser.ToString();
+                    strValue = curPUBGZDG_SJZJ.QZUser.ToString();
                 }
                 strValue = ZPStr_Pro(strValue);
                 xmlitem.InnerText = strValue;
@@ -359,9 +359,9 @@ namespace pellavel.Module.pub
 
                 strValue = "";
                 // Same MinValue rule as the review date: an unset evidence date omits the element.
-                if (cureeeidence.QZDate != Convert.ToDateTime(null))
+                if (curPUBGZDG_SJZJ.QZDate != Convert.ToDateTime(null))
                 {
-                    strValue = ZPUtilsDate.ZPDateToJHStr(cureeeidence.QZDate);
+                    strValue = ZPUtilsDate.ZPDateToJHStr(curPUBGZDG_SJZJ.QZDate);
                 }
                 if (!String.IsNullOrEmpty(strValue))
                 {
@@ -371,19 +371,19 @@ namespace pellavel.Module.pub
                 }
 
                 xmlitem = doc.CreateElement("文件名称");
-                xmlitem.InnerText = cureeeidence.Oid.ToString();
+                xmlitem.InnerText = curPUBGZDG_SJZJ.Oid.ToString();
                 oms.AppendChild(xmlitem);
 
                 xmlitem = doc.CreateElement("文件类型");
-                xmlitem.InnerText = ZPUtilsFile.ZPGetDocExt(cureeeidence.File);
+                xmlitem.InnerText = ZPUtilsFile.ZPGetDocExt(curPUBGZDG_SJZJ.File);
                 oms.AppendChild(xmlitem);
 
                 xmlitem = doc.CreateElement("证据来源");
-                xmlitem.InnerText = ZPStr_Pro(cureeeidence.ZJLY);
+                xmlitem.InnerText = ZPStr_Pro(curPUBGZDG_SJZJ.ZJLY);
                 oms.AppendChild(xmlitem);
 
                 xmlitem = doc.CreateElement("备注");
-                xmlitem.InnerText = ZPStr_Pro(cureeeidence.ReMark);
+                xmlitem.InnerText = ZPStr_Pro(curPUBGZDG_SJZJ.ReMark);
                 oms.AppendChild(xmlitem);
             }
 
@@ -418,7 +418,7 @@ namespace pellavel.Module.pub
 
                 //将说明文件插入XML
                 XmlElement oexcelitem = doc.CreateElement("审计工作记录表格");
-                declare.AppendChild(oexcelitem);
+                root.AppendChild(oexcelitem);
 
                 xmlitem = doc.CreateElement("审计工作记录表格ID");
                 xmlitem.InnerText = curPUBGZDG_GZJL.Oid.ToString();
@@ -514,24 +514,24 @@ namespace pellavel.Module.pub
                 {
 
                     //使用HttpWebRequest类来发起上传请求             
-                    HttpWebRequest ARwr = (HttpWebRequest)WebRequest.Create(curZPPUB_JSPTJH_Sel.httpIP + "JunShen/MessageService/SubmitDG");
-                    ARwr.Method = "POST";
-                    ARwr.ContentType = "application/x-zip-compressed";
-                    Stream rsPost = ARwr.GetRequestStream();
+                    HttpWebRequest request = (HttpWebRequest)WebRequest.Create(curZPPUB_JSPTJH_Sel.httpIP + "JunShen/MessageService/SubmitDG");
+                    request.Method = "POST";
+                    request.ContentType = "application/x-zip-compressed";
+                    Stream rsPost = request.GetRequestStream();
                     //将文件内容写入发送流     
                     byte[] bits = File.ReadAllBytes(zipPath);
                     rsPost.Write(bits, 0, bits.Length);
                     rsPost.Close();
 
                     //接收返回数据，判断是否发送成功             
-                    using (HttpWebResponse stream = ARwr.GetResponse() as HttpWebResponse)
+                    using (HttpWebResponse response = request.GetResponse() as HttpWebResponse)
                     {
-                        StreamReader sr = new StreamReader(stream.GetResponseStream());
+                        StreamReader sr = new StreamReader(response.GetResponseStream());
                         // The response must be the text "true" or "false", otherwise Boolean.Parse
                         // throws and the catch shows the connection error. "false" means the
                         // platform refused the submission.
-                        bool zpb = Boolean.Parse(sr.ReadToEnd());
-                        if (!zpb)
+                        bool isAccepted = Boolean.Parse(sr.ReadToEnd());
+                        if (!isAccepted)
                         {
                             ZPUtilsCore.ZPShowErrMessage("上报到审计作业平台失败:" + curDBDefine.Name);
                             return;
