@@ -79,7 +79,7 @@ namespace pellavel.Module.pub
             // same minute share a folder. Files in it with the same name are overwritten.
             String filePath = ZpmainRemoteClient.BakeUpPath + "\\项目底稿导出到平台\\"
                 + curDBDefine.Name + "\\"
-                + System.DateTime.Now.ToString("yyyyMMdd_HHmm") + "\\";
+                + DateTime.Now.ToString("yyyyMMdd_HHmm") + "\\";
             // The project name may contain characters that are not allowed in a path, so a failed
             // create is ignored here. The existence check below handles that case. The manifest and
             // the zip are named after the project too, unless the folder falls back.
@@ -97,7 +97,7 @@ namespace pellavel.Module.pub
             if (!Directory.Exists(filePath))
             {
                 filePath = ZpmainRemoteClient.BakeUpPath + "\\项目底稿导出到平台\\"
-                + System.DateTime.Now.ToString("yyyyMMdd_HHmm") + "\\";
+                + DateTime.Now.ToString("yyyyMMdd_HHmm") + "\\";
                 Directory.CreateDirectory(filePath);
                 exportName = "项目底稿导出";
             }
@@ -178,10 +178,10 @@ namespace pellavel.Module.pub
                 oprj.InnerText = ZPStr_Pro(curSheet.FHYJAll);
                 oItemElement.AppendChild(oprj);
 
-                // Convert.ToDateTime(null) is DateTime.MinValue, so an unset review date leaves
-                // the review-date element out rather than writing a placeholder.
+                // An unset review date is DateTime.MinValue and leaves the review-date element
+                // out rather than writing a placeholder.
                 strValue = "";
-                if (curSheet.AuditDate != Convert.ToDateTime(null))
+                if (curSheet.AuditDate != DateTime.MinValue)
                 {
                     strValue = ZPUtilsDate.ZPDateToJHStr(curSheet.AuditDate);
                 }
@@ -204,7 +204,7 @@ namespace pellavel.Module.pub
                 // These counts cover every linked record. The top-level attachment entries written
                 // further down can be fewer, because records with no file, or whose file could not
                 // be written, are skipped.
-                oprj.InnerText = curSheet.ZPPUBAUDGZDG_SJCGs.Count.ToString(); ;
+                oprj.InnerText = curSheet.ZPPUBAUDGZDG_SJCGs.Count.ToString();
                 oItemElement.AppendChild(oprj);
 
                 oprj = doc.CreateElement("证据数量");
@@ -212,7 +212,7 @@ namespace pellavel.Module.pub
                 oItemElement.AppendChild(oprj);
 
                 oprj = doc.CreateElement("审计工作记录表格数量");
-                oprj.InnerText = curSheet.ZPPUBGZDG_GZJLs.Count.ToString(); ;
+                oprj.InnerText = curSheet.ZPPUBGZDG_GZJLs.Count.ToString();
                 oItemElement.AppendChild(oprj);
 
                 if (curSheet.ZPPUBAUDGZDG_SJCGs.Count > 0)
@@ -308,9 +308,9 @@ namespace pellavel.Module.pub
                 // entries. A partly written file may remain in the folder, but it is not zipped.
                 try
                 {
-                    using (FileStream fs = new FileStream(FilePathName, System.IO.FileMode.Create))
+                    using (FileStream fs = new FileStream(FilePathName, FileMode.Create))
                     {
-                        BinaryWriter w = new System.IO.BinaryWriter(fs);
+                        BinaryWriter w = new BinaryWriter(fs);
                         w.Write(curPUBGZDG_SJZJ.File.Content);
                         w.Close(); //关闭文件
                         fs.Close();
@@ -359,7 +359,7 @@ namespace pellavel.Module.pub
 
                 strValue = "";
                 // Same MinValue rule as the review date: an unset evidence date omits the element.
-                if (curPUBGZDG_SJZJ.QZDate != Convert.ToDateTime(null))
+                if (curPUBGZDG_SJZJ.QZDate != DateTime.MinValue)
                 {
                     strValue = ZPUtilsDate.ZPDateToJHStr(curPUBGZDG_SJZJ.QZDate);
                 }
@@ -401,9 +401,9 @@ namespace pellavel.Module.pub
 
                 try
                 {
-                    using (FileStream fs = new FileStream(FilePathName, System.IO.FileMode.Create))
+                    using (FileStream fs = new FileStream(FilePathName, FileMode.Create))
                     {
-                        BinaryWriter w = new System.IO.BinaryWriter(fs);
+                        BinaryWriter w = new BinaryWriter(fs);
                         w.Write(curPUBGZDG_GZJL.File.Content);
                         w.Close(); //关闭文件
                         fs.Close();
@@ -433,7 +433,7 @@ namespace pellavel.Module.pub
                 oexcelitem.AppendChild(xmlitem);
 
                 xmlitem = doc.CreateElement("文件类型");
-                xmlitem.InnerText = ZPUtilsFile.ZPGetDocExt(curPUBGZDG_GZJL.File); ;
+                xmlitem.InnerText = ZPUtilsFile.ZPGetDocExt(curPUBGZDG_GZJL.File);
                 oexcelitem.AppendChild(xmlitem);
 
                 xmlitem = doc.CreateElement("文件名称");
@@ -456,7 +456,7 @@ namespace pellavel.Module.pub
 
                 strValue = "";
                 // An unset creation date leaves out the creation-date element.
-                if (curPUBGZDG_GZJL.CreateDate != Convert.ToDateTime(null))
+                if (curPUBGZDG_GZJL.CreateDate != DateTime.MinValue)
                 {
                     strValue = ZPUtilsDate.ZPDateToJHStr(curPUBGZDG_GZJL.CreateDate);
                 }
@@ -495,7 +495,7 @@ namespace pellavel.Module.pub
                 {
                     string fileName = Path.GetFileName(obj);
                     z.Add(obj, fileName);
-                };
+                }
                 try
                 {
                     // Nothing is written to the archive until the commit. On failure the message
@@ -507,7 +507,7 @@ namespace pellavel.Module.pub
                     ZPUtilsCore.ZPShowErrMessage("生成压缩文件出错:" + ex.Message);
                     return;
                 }
-            };
+            }
             if (isJP)
             {
                 try
