@@ -24,7 +24,7 @@ namespace pellavel.Module.pub
             // whole account book, not on that row.
             ZPAUDCheckCode_LVVC_SimpleAction.SelectionDependencyType = DevExpress.ExpressApp.Actions.SelectionDependencyType.RequireSingleObject;
             ZPAUDCheckCode_LVVC_SimpleAction.PaintStyle = ActionItemPaintStyle.Image;
-            ZPAUDCheckCode_LVVC_SimpleAction.Execute += new SimpleActionExecuteEventHandler(ZPPUBNewToDoOK_SimpleAction_Execute);
+            ZPAUDCheckCode_LVVC_SimpleAction.Execute += new SimpleActionExecuteEventHandler(ZPAUDCheckCode_LVVC_SimpleAction_Execute);
 
             RegisterActions(ZPAUDCheckCode_LVVC_SimpleAction);
             TargetViewType = ViewType.ListView;
@@ -36,11 +36,11 @@ namespace pellavel.Module.pub
         {
             base.OnActivated();
             // Test_QueryView marks views that only allow queries; the action stays hidden on them.
-            bool IsSupper = !ZPUtilsCore.Test_QueryView(View);
+            bool IsNotQueryView = !ZPUtilsCore.Test_QueryView(View);
 
-            ZPAUDCheckCode_LVVC_SimpleAction.Active.SetItemValue("ZPEnaled", IsSupper);
+            ZPAUDCheckCode_LVVC_SimpleAction.Active.SetItemValue("ZPEnaled", IsNotQueryView);
         }
-        private void ZPPUBNewToDoOK_SimpleAction_Execute(object sender, SimpleActionExecuteEventArgs e)
+        private void ZPAUDCheckCode_LVVC_SimpleAction_Execute(object sender, SimpleActionExecuteEventArgs e)
         {
             ZPAUDAccountBook Book = ZPUtilsaudZT.Get_ZPAUDAccountBook();
 

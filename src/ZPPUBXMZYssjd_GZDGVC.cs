@@ -61,12 +61,12 @@ namespace pellavel.Module.pub
         {
             // Loads the current user in this view's object space so it can be assigned to the
             // selected objects.
-            ZPPUBMyUser CurrEntry = base.ObjectSpace.GetObjectByKey<ZPPUBMyUser>(DevExpress.ExpressApp.SecuritySystem.CurrentUserId);
+            ZPPUBMyUser CurrUser = base.ObjectSpace.GetObjectByKey<ZPPUBMyUser>(DevExpress.ExpressApp.SecuritySystem.CurrentUserId);
             foreach (ZPPUBBZDJSHBase CurrentObject in ZPUtilsCore.eSelectedObj(e.SelectedObjects))
             {
                 // Each selected paper is marked 已复核修订 using the reviewer's level; the whole batch
                 // is saved in one commit below.
-                ZPUtilsXaf.ZPPUBBZDJSHBase_Pro(CurrentObject, CurrEntry, UserXAFSHQX, EnumAUDDGZT.已复核修订);
+                ZPUtilsXaf.ZPPUBBZDJSHBase_Pro(CurrentObject, CurrUser, UserXAFSHQX, EnumAUDDGZT.已复核修订);
             }
             View.ObjectSpace.CommitChanges();
             View.ObjectSpace.Refresh();
