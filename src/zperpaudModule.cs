@@ -19,7 +19,6 @@ using pellavel.Module.audZT;
 namespace pellavel.Module.pub {
     public sealed class zperpaudModule : ModuleBase {
         private System.ComponentModel.IContainer components;
-        string newFilename = string.Empty;
 
         public zperpaudModule() {
             InitializeComponent();
@@ -825,7 +824,7 @@ namespace pellavel.Module.pub {
                             }
                             // The master is loaded in the new object space so the shown view edits
                             // it there.
-                            ZPPUBZNCZTPLMaster zpPUBZNCZTPLMaster = ((XPObjectSpace)(Sel_objectSpace)).Session.GetObjectByKey<ZPPUBZNCZTPLMaster>((object)ZPUtilsaudZT.Get_ZPPUBMBGroup(zpAUDAccountBook).ZPPUBZNCZTPLMaster);
+                            ZPPUBZNCZTPLMaster zpPUBZNCZTPLMaster = ((XPObjectSpace)(Sel_objectSpace)).Session.GetObjectByKey<ZPPUBZNCZTPLMaster>(ZPUtilsaudZT.Get_ZPPUBMBGroup(zpAUDAccountBook).ZPPUBZNCZTPLMaster);
                             ZPUtilsXaf.ShowObject(Sel_objectSpace, zpPUBZNCZTPLMaster, EnumXAFWin.NAV);
                             return true;
                         }
@@ -849,8 +848,7 @@ namespace pellavel.Module.pub {
             }
             if (arrayListOid.Count == 0) { return; }
             // The current user's id is passed along with the chosen template Oids.
-            object arg = SecuritySystem.CurrentUserId;
-            ZPUtilsAudALL.SJCXDG_SJCX_MBRead(arrayListOid, arg);
+            ZPUtilsAudALL.SJCXDG_SJCX_MBRead(arrayListOid, SecuritySystem.CurrentUserId);
             ZPUtilsCore.ShowSuccMsg("按具体科目直接选取模版操作完成，注意：同一张底稿只能分工给某一个人");
             ZPUtilsQT.CurRootViewRefresh();
         }
@@ -872,8 +870,7 @@ namespace pellavel.Module.pub {
                 ZPUtilsCore.ZPShowErrMessage("当前选择的底稿分组还未设置包含底稿，请在“底稿模版修改窗口设置”");
                 return;
             }
-            object arg = SecuritySystem.CurrentUserId;
-            ZPUtilsAudALL.SJCXDG_SJCX_MBRead(arrayList, arg);
+            ZPUtilsAudALL.SJCXDG_SJCX_MBRead(arrayList, SecuritySystem.CurrentUserId);
             ZPUtilsCore.ShowSuccMsg("直接选择底稿模版及程序操作完成,【注意：同一张底稿只能分工给某一个人】");
             ZPUtilsQT.CurRootViewRefresh();
         }
